@@ -80,9 +80,10 @@ namespace MelveRio
         /// </summary>
         public static void LogControllers()
         {
+            DirectInput tempInput = null;
             try
             {
-                DirectInput tempInput = new DirectInput();
+                tempInput = new DirectInput();
 
                 Log.AddLog("Logging Controllers.. --------------------------------------------");
                 foreach (var deviceInstance in tempInput.GetDevices(DeviceType.Driving, DeviceEnumerationFlags.AllDevices))
@@ -144,6 +145,10 @@ namespace MelveRio
             catch(Exception ex)
             {
                 Log.AddLog("GameControllers:LogControllers Exception: ", ex);
+            }
+            finally
+            {
+                tempInput?.Dispose();
             }
         }
 
@@ -261,11 +266,11 @@ namespace MelveRio
         public ButtonFunctionTypes GetFunctionFromClick(ControllerClicks click)
         {
            
-            // Reads the live config on every call; the first entry matching controller, code and
-            // value wins. ButtonGroup is not compared.
+            // Reads the live config on every call; the first entry matching controller, group, code
+            // and value wins.
             for( int i = 0; i <Program.Config.ButtonMappings.Count; i++)
             {
-                if(Program.Config.ButtonMappings[i].ControllerID == click.ControllerGuid)
+                if(Program.Config.ButtonMappings[i].ControllerID == click.ControllerGuid && Program.Config.ButtonMappings[i].ButtonGroup == click.ButtonGroup)
                 {
                     if(Program.Config.ButtonMappings[i].ButtonCode== click.ButtonCode)
                     {

@@ -72,12 +72,12 @@ namespace MelveRio
 
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            Log.AddLog("[PROGRAM] CurrentDomain_UnhandledException: " + e.ToString());
+            Log.AddLog("[PROGRAM] CurrentDomain_UnhandledException: " + e.ExceptionObject);
         }
 
         private static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
-            Log.AddLog("[PROGRAM] Application_ThreadException: " + e.ToString());
+            Log.AddLog("[PROGRAM] Application_ThreadException: ", e.Exception);
         }
 
         internal static bool LoadConfig()

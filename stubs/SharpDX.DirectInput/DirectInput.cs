@@ -43,8 +43,13 @@ namespace SharpDX.DirectInput
         public string ProductName { get; internal set; }
     }
 
-    public class DirectInput
+    public class DirectInput : IDisposable
     {
+        // The stand-in opens no native handle, so there is nothing to release.
+        public void Dispose()
+        {
+        }
+
         internal static string[] ReadLines()
         {
             string path = Environment.GetEnvironmentVariable("DIRECTINPUT_DEVICES");

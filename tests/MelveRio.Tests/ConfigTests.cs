@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace MelveRio.Tests
@@ -43,6 +45,18 @@ namespace MelveRio.Tests
 
             Assert.False(Program.LoadConfig());
             Assert.Same(current, Program.Config);
+        }
+
+        [Fact]
+        public void UnhandledExceptionsAreLoggedWithTheirDetails()
+        {
+            BindingFlags privateStatic = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(Program).GetMethod("Application_ThreadException", privateStatic).Invoke(null, new object[] { null, new ThreadExceptionEventArgs(new InvalidOperationException("handler failed")) });
+            typeof(Program).GetMethod("CurrentDomain_UnhandledException", privateStatic).Invoke(null, new object[] { null, new UnhandledExceptionEventArgs(new InvalidOperationException("worker failed"), true) });
+
+            string log = File.ReadAllText("MelveRio.log");
+            Assert.Contains("Application_ThreadException: System.InvalidOperationException: handler failed", log);
+            Assert.Contains("CurrentDomain_UnhandledException: System.InvalidOperationException: worker failed", log);
         }
 
         [Fact]

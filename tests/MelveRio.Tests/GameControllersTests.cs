@@ -81,6 +81,15 @@ namespace MelveRio.Tests
             {
                 AssertClick(_controllers.GetControllerClick(), DevicesFile.Wheel, "Test Wheel", 1, 3, direction);
             }
+
+            // Hat 3 up and button 3 released share code and value; only the group tells them apart.
+            _devices.Input(DevicesFile.Wheel, "PointOfViewControllers3", 0);
+            _devices.Input(DevicesFile.Wheel, "Buttons3", 0);
+            _controllers.Poll(false);
+            Program.Config = new Config();
+            Program.Config.ButtonMappings.Add(new ButtonMapping { ControllerID = new Guid(DevicesFile.Wheel), ButtonGroup = 1, ButtonCode = 3, ButtonValue = 0, Function = ButtonFunctionTypes.NextPage });
+            Assert.Equal(ButtonFunctionTypes.NextPage, _controllers.GetFunctionFromClick(_controllers.GetControllerClick()));
+            Assert.Equal(ButtonFunctionTypes.None, _controllers.GetFunctionFromClick(_controllers.GetControllerClick()));
         }
     }
 }
