@@ -32,14 +32,14 @@ namespace MelveRio
                 // Convert name=value to { name,value }
                 try
                 {
-                    string[] sg = arg.Split('=');
-                    if (sg.Length == 2)
+                    string[] nameValue = arg.Split('=');
+                    if (nameValue.Length == 2)
                     {
-                        CommandLineParams.Add(new CommandLine(sg[0], sg[1]));
+                        CommandLineParams.Add(new CommandLine(nameValue[0], nameValue[1]));
                     }
-                    else if (sg.Length == 1)
+                    else if (nameValue.Length == 1)
                     {
-                        CommandLineParams.Add(new CommandLine(sg[0], ""));
+                        CommandLineParams.Add(new CommandLine(nameValue[0], ""));
                     }
                 }
                 catch (Exception)
