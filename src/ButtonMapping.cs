@@ -3,7 +3,7 @@ using System;
 namespace MelveRio
 {
     /// <summary>
-    /// One saved binding; lookups match only ControllerID, ButtonCode and ButtonValue.
+    /// One saved binding; lookups match only ControllerID, ButtonGroup, ButtonCode and ButtonValue.
     /// </summary>
     public class ButtonMapping
     {

@@ -151,8 +151,8 @@ namespace MelveRio
         }
 
         /// <summary>
-        /// Lookup returns the first matching entry, so later entries with the same controller, code
-        /// and value are never reached.
+        /// Lookup returns the first matching entry, so later entries with the same controller, group,
+        /// code and value are never reached.
         /// </summary>
         public List<ButtonMapping> ButtonMappings = new List<ButtonMapping>();
     }
